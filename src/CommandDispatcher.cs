@@ -215,10 +215,10 @@ public static class CommandDispatcher
 
             return SolidWorksWrapper.assembly_selectCylinderOnPosition(
                 request.param1,
+                r,
                 x,
                 y,
-                z,
-                r
+                z
             );
         }
         else if (request.method == "assembly_selectSmallestCylinder")
@@ -325,10 +325,10 @@ public static class CommandDispatcher
             double r = double.Parse(request.param4, CultureInfo.InvariantCulture);
 
             return SolidWorksWrapper.part_searchCylinderOnPosition(
+                r,
                 x,
                 y,
-                z,
-                r
+                z
             );
         }
 

@@ -221,9 +221,8 @@ public static partial class SolidWorksWrapper
     {
         string templateFolder = System.IO.Path.Combine(AppContext.BaseDirectory, "Normteile");
 
-        // Everything after the first '.' is dropped before the extension is added, so a folder
-        // name that contains a dot truncates the path.
-        string finalpath = path.Split('.')[0];
+        // Only the file's own extension is dropped before the one for type is added.
+        string finalpath = System.IO.Path.ChangeExtension(path, null);
         int swDocType = (int)swDocumentTypes_e.swDocPART;
 
 
@@ -567,7 +566,7 @@ public static partial class SolidWorksWrapper
     {
         // The extension is rebuilt from type. Any other type saves under the path stripped of its
         // extension.
-        string finalpath = path.Split('.')[0];
+        string finalpath = System.IO.Path.ChangeExtension(path, null);
         if (type == 1)
             finalpath += ".sldprt";
         else if (type == 2)
@@ -579,7 +578,7 @@ public static partial class SolidWorksWrapper
 
     public static string base_open(string path, int type)
     {
-        string finalpath = path.Split('.')[0];
+        string finalpath = System.IO.Path.ChangeExtension(path, null);
         if (type == 1)
             finalpath += ".sldprt";
         else if (type == 2)
@@ -592,9 +591,9 @@ public static partial class SolidWorksWrapper
 
         int errors = 0;
         int warnings = 0;
-           ModelDoc2 swModel = (ModelDoc2)swApp.OpenDoc6(path, swDocType, (int)(swOpenDocOptions_e.swOpenDocOptions_Silent), "", ref errors, ref warnings);
+           ModelDoc2 swModel = (ModelDoc2)swApp.OpenDoc6(finalpath, swDocType, (int)(swOpenDocOptions_e.swOpenDocOptions_Silent), "", ref errors, ref warnings);
         int windowId = 0;
-        ModelDoc2 swModel2 = (ModelDoc2)swApp.ActivateDoc2(path, true, ref windowId);
+        ModelDoc2 swModel2 = (ModelDoc2)swApp.ActivateDoc2(finalpath, true, ref windowId);
 
         return swModel.GetTitle();
     }
@@ -615,7 +614,7 @@ public static partial class SolidWorksWrapper
 
     public static void connectToSolidWorks()
     {
-        swApp = (SldWorks)Activator.CreateInstance(Type.GetTypeFromProgID("SldWorks.Application"));
+        swApp = new SldWorks();
         // Entering dimension values on creation is switched off so that AddDimension2 in the
         // sketch methods does not open a modify dialog.
         swApp.SetUserPreferenceToggle((int)swUserPreferenceToggle_e.swInputDimValOnCreate, false);
@@ -1938,9 +1937,8 @@ public static partial class SolidWorksWrapper
         if (swSketchPoint == null)
             return "ERROR: Punkt nicht gefunden";
 
-        // The coordinates are formatted with the current culture, so the decimal separator follows
-        // system settings.
-        return swSketchPoint.X.ToString() + " " + swSketchPoint.Y.ToString();
+        // The coordinates are formatted invariantly, as every command parses its numbers.
+        return swSketchPoint.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + swSketchPoint.Y.ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public static string sketch_getPointOfLine(string line1, string startOrend)
@@ -2039,14 +2037,14 @@ public static partial class SolidWorksWrapper
             x_help = sw / 2;
         }
 
-        object[] polygon = (object[])swSketchManager.CreatePolygon(0, 0, 0, x_help, y_help, rot, 6, true);
+        object[] polygon = (object[])swSketchManager.CreatePolygon(x, y, 0, x + x_help, y + y_help, rot, 6, true);
 
         foreach (object skElem in polygon)
         {
             SketchSegment seg = (SketchSegment)skElem;
             int t = seg.GetType();
             // Segments whose type is 1 get the dimension set to sw, and their centre is moved to
-            // the sketch origin.
+            // (x, y).
             if (t == 1)
             {
                 seg.Select(false);
@@ -2056,7 +2054,7 @@ public static partial class SolidWorksWrapper
 
                 SketchArc skC = (SketchArc)seg;
                 SketchPoint skCP = (SketchPoint)skC.GetCenterPoint2();
-                skCP.SetCoords(0, 0, 0);
+                skCP.SetCoords(x, y, 0);
             }
         }
     }

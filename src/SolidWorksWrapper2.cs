@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using SolidWorks.Interop.sldworks;
+using SolidWorks.Interop.swconst;
+using SwAttribute = SolidWorks.Interop.sldworks.Attribute;
+
+public static partial class SolidWorksWrapper
+{
+    private static readonly string[] spezialAttributeParameters = { "at1_name", "at1_param1", "at1_param2", "at1_param3" };
+
+    /// <summary>
+    /// Both lines are trimmed or extended to the point where they meet. The named end ("start" or
+    /// "end") of each line stays; the other end moves to the meeting point.
+    /// </summary>
+    public static string sketch_trimLines(string line1, string line2, string end1, string end2)
+    {
+        SketchLine swLine1 = (SketchLine)findSketchElementByAttribute(line1);
+        SketchLine swLine2 = (SketchLine)findSketchElementByAttribute(line2);
+        SketchPoint start1 = (SketchPoint)swLine1.GetStartPoint2();
+        SketchPoint endPoint1 = (SketchPoint)swLine1.GetEndPoint2();
+        SketchPoint start2 = (SketchPoint)swLine2.GetStartPoint2();
+        SketchPoint endPoint2 = (SketchPoint)swLine2.GetEndPoint2();
+
+        double dx1 = endPoint1.X - start1.X, dy1 = endPoint1.Y - start1.Y;
+        double dx2 = endPoint2.X - start2.X, dy2 = endPoint2.Y - start2.Y;
+        double det = dx1 * dy2 - dy1 * dx2;
+        if (Math.Abs(det) < 1e-15)
+            return "ERROR: Linien schneiden sich nicht";
+
+        double t = ((start2.X - start1.X) * dy2 - (start2.Y - start1.Y) * dx2) / det;
+        double x = start1.X + t * dx1;
+        double y = start1.Y + t * dy1;
+
+        (end1 == "start" ? endPoint1 : start1).SetCoords(x, y, 0);
+        (end2 == "start" ? endPoint2 : start2).SetCoords(x, y, 0);
+        return "OK";
+    }
+
+    /// <summary>
+    /// The first component whose name contains name and, when parent is given, whose parent's name
+    /// contains parent: the same matching as in assembly_getSpezialAttributeOnPart.
+    /// </summary>
+    public static string assembly_getPartInAssembly(string name, string parent)
+    {
+        ModelDoc2 swModel = (ModelDoc2)swApp.ActiveDoc;
+        IAssemblyDoc swAssembly = (IAssemblyDoc)swModel;
+        Object[] comps = (object[])swAssembly.GetComponents(false);
+
+        foreach (Component2 swComp in comps)
+        {
+            if (swComp.Name2.Contains(name) && (parent == "" || (swComp.GetParent() != null && swComp.GetParent().Name2.Contains(parent))))
+                return addAttributeToComponentElement(swComp);
+        }
+        return "ERROR: Bauteil nicht gefunden";
+    }
+
+    /// <summary>
+    /// Puts an instance of the "at1" attribute on the referenced face. The name and the three
+    /// values are parsed invariantly, as the definition holds doubles.
+    /// </summary>
+    public static void connectSpezialAttribute(string face, string name, string param1, string param2, string param3)
+    {
+        ModelDoc2 swModel = (ModelDoc2)swApp.ActiveDoc;
+        Face2 swFace = (Face2)findSketchElementByAttribute(face);
+
+        SwAttribute swAttribute = (SwAttribute)attrDef.CreateInstance5(swModel, swFace, "at1_" + name, 0, (int)swInConfigurationOpts_e.swAllConfiguration);
+        string[] values = { name, param1, param2, param3 };
+        for (int i = 0; i < values.Length; i++)
+        {
+            Parameter swParameter = (Parameter)swAttribute.GetParameter(spezialAttributeParameters[i]);
+            swParameter.SetDoubleValue2(double.Parse(values[i], CultureInfo.InvariantCulture), (int)swInConfigurationOpts_e.swAllConfiguration, "");
+        }
+    }
+
+    public static string getSpezialAttributeOnFace(string name)
+    {
+        ModelDoc2 swModel = (ModelDoc2)swApp.ActiveDoc;
+        Object[] bodies = (object[])((PartDoc)swModel).GetBodies2((int)swBodyType_e.swSolidBody, true);
+
+        return findFaceBySpezialAttribute(bodies, name);
+    }
+
+    /// <summary>
+    /// The face is searched on the referenced component, and its reference is taken in the
+    /// assembly, so that assembly_selectFace can select it there.
+    /// </summary>
+    public static string assembly_getSpezialAttributeOnFace(string component, string name)
+    {
+        Component2 swComp = (Component2)findSketchElementByAttribute(component);
+        Object[] bodies = (object[])swComp.GetBodies3((int)swBodyType_e.swSolidBody, out _);
+
+        return findFaceBySpezialAttribute(bodies, name);
+    }
+
+    /// <summary>
+    /// "" when no face of the component carries an "at1" attribute. Otherwise each attribute adds a
+    /// space and its four values. A top-level component's entry starts with its reference; one
+    /// inside a subassembly is written as **parent**name**values, which
+    /// assembly_getSpezialAttributeOnPart turns into its reference.
+    /// </summary>
+    private static string ProcessComponent(Component2 swComp, string result)
+    {
+        Object[] bodies = (object[])swComp.GetBodies3((int)swBodyType_e.swSolidBody, out _);
+        if (bodies == null)
+            return result;
+
+        string values = "";
+        foreach (Body2 swBody in bodies)
+        {
+            foreach (Face2 swFace in (object[])swBody.GetFaces())
+            {
+                foreach (double[] attribute in getSpezialAttributes(swFace))
+                    values += " " + string.Join(" ", attribute.Select(v => v.ToString(CultureInfo.InvariantCulture)));
+            }
+        }
+
+        if (values == "")
+            return result;
+        if (swComp.GetParent() != null)
+            return result + "**" + swComp.GetParent().Name2 + "**" + swComp.Name2 + "**" + values;
+        return result + addAttributeToComponentElement(swComp) + values;
+    }
+
+    private static string findFaceBySpezialAttribute(Object[] bodies, string name)
+    {
+        double value = double.Parse(name, CultureInfo.InvariantCulture);
+        Body2 swBody = (Body2)bodies[0];
+
+        foreach (Face2 swFace in (object[])swBody.GetFaces())
+        {
+            if (getSpezialAttributes(swFace).Any(attribute => attribute[0] == value))
+                return addAttributeToFeatureElement(swFace);
+        }
+        return "ERROR: Fläche nicht gefunden";
+    }
+
+    /// <summary>
+    /// The four values of every "at1" attribute on the face, found by the definition's name.
+    /// </summary>
+    private static List<double[]> getSpezialAttributes(Face2 swFace)
+    {
+        List<double[]> result = new List<double[]>();
+        SwAttribute swAttribute;
+        for (int i = 0; (swAttribute = (SwAttribute)((Entity)swFace).FindAttribute(attrDef, i)) != null; i++)
+            result.Add(spezialAttributeParameters.Select(p => ((Parameter)swAttribute.GetParameter(p)).GetDoubleValue()).ToArray());
+        return result;
+    }
+}
