@@ -12,10 +12,7 @@ public class AssemblyTests
     {
         NewPart();
         Block();
-        Cmd("sketch_create", "");
-        Cmd("sketch_drawCircle", "0.05", "0.025", "0.004");
-        Cmd("sketch_close");
-        Cmd("part_extrude", "0.03", "", "");
+        Pin();
         string path = Path.Combine(dir, "platte");
         Cmd("base_save", path, "1");
         Cmd("base_close", "platte.sldprt");

@@ -59,10 +59,7 @@ public class AttributeTests
     {
         NewPart();
         Block();
-        Cmd("sketch_create", "");
-        Cmd("sketch_drawCircle", "0.05", "0.025", "0.004");
-        Cmd("sketch_close");
-        Cmd("part_extrude", "0.03", "", "");
+        Pin();
 
         // The stand-in's value at a node is its distance from the origin in millimetres.
         float block = float.Parse(Cmd("sim_readStress", "Aufsatz-Extrusion1"), CultureInfo.InvariantCulture);

@@ -38,6 +38,20 @@ internal static class Commands
         return Cmd("part_extrude", "0.02", "", "");
     }
 
+    public static void Circle(string plane, string x, string y, string r)
+    {
+        Cmd("sketch_create", plane);
+        Cmd("sketch_drawCircle", x, y, r);
+        Cmd("sketch_close");
+    }
+
+    // A pin of diameter 0.008 at (0.05, 0.025), extruded 0.03 from the front plane.
+    public static string Pin()
+    {
+        Circle("", "0.05", "0.025", "0.004");
+        return Cmd("part_extrude", "0.03", "", "");
+    }
+
     public static ModelDoc2 Doc => (ModelDoc2)SolidWorksWrapper.swApp.ActiveDoc;
 
     public static T Get<T>(string reference) =>

@@ -7,13 +7,6 @@ public class PartTests
 {
     private static double[] Box(string face) => ((double[])Get<Face2>(face).GetBox()).Select(v => System.Math.Round(v, 12)).ToArray();
 
-    private static void Circle(string plane, string x, string y, string r)
-    {
-        Cmd("sketch_create", plane);
-        Cmd("sketch_drawCircle", x, y, r);
-        Cmd("sketch_close");
-    }
-
     [Fact]
     public void Extrusions_and_cuts_make_walls_between_their_heights()
     {
@@ -91,8 +84,7 @@ public class PartTests
         Feature fillet = Get<Feature>(Cmd("part_createRadius", edge, "0.002"));
         Assert.Equal(("Verrundung1", Get<Edge>(edge)), (fillet.Name, (Edge)fillet.Inputs.Single()));
 
-        Circle("", "0.05", "0.025", "0.004");
-        Cmd("part_extrude", "0.03", "", "");
+        Pin();
         Feature thread = Get<Feature>(Cmd("part_createThread", "0.008", "0.01", "z", "0.03"));
         Assert.Equal(0.03, ((double[])((Curve)((Edge)thread.Inputs[0]).GetCurve()).CircleParams)[2]);
         Assert.Equal(new object[] { "M8", 8.0, 0.01 }, thread.Inputs.Skip(1));
@@ -117,8 +109,7 @@ public class PartTests
         Assert.Equal(new[] { 0, 0, 0.02, 0.1, 0.05, 0.02 }, Box(top));
         Assert.Contains(top, Cmd("part_getFacesOfFeature", block).Split(';'));
 
-        Circle("", "0.05", "0.025", "0.004");
-        Cmd("part_extrude", "0.03", "", "");
+        Pin();
         string cylinder = Cmd("part_searchCylinderOnPosition", "0.05", "0.029", "0.01", "0.008");
         Assert.Equal(0.004, ((double[])Get<Face2>(cylinder).GetSurface().CylinderParams)[6], 12);
 
