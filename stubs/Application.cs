@@ -37,8 +37,8 @@ namespace SolidWorks.Interop.sldworks
             string title = doc is AssemblyDoc ? "Baugruppe" : doc is PartDoc ? "Teil" : "Zeichnung";
             newTitles[title] = newTitles.GetValueOrDefault(title) + 1;
             doc.Title = title + newTitles[title];
-            foreach (double[] normal in new[] { new[] { 0, 0, 1.0 }, new[] { 0, 1.0, 0 }, new[] { 1.0, 0, 0 } })
-                doc.AddFeature(normal[2] == 1 ? "Ebene vorne" : normal[1] == 1 ? "Ebene oben" : "Ebene rechts", false).Normal = normal;
+            foreach ((string name, double[] normal) in new[] { ("Ebene vorne", new[] { 0, 0, 1.0 }), ("Ebene oben", new[] { 0, 1.0, 0 }), ("Ebene rechts", new[] { 1.0, 0, 0 }) })
+                doc.AddFeature(name, false).Normal = normal;
             doc.ConfigurationManager.AddConfiguration2("Standard", "", "", 0, "", "", false);
             doc.ActiveConfiguration = "Standard";
             return Activate(doc);
@@ -47,7 +47,7 @@ namespace SolidWorks.Interop.sldworks
         public object OpenDoc6(string fileName, int type, int options, string configuration, ref int errors, ref int warnings)
         {
             string path = FullPath(fileName);
-            ModelDoc2 doc = docs.FirstOrDefault(d => d.FilePath == path) ?? (File.Exists(path) ? ModelDoc2.Load(path) : null);
+            ModelDoc2 doc = FindOpen(fileName) ?? (File.Exists(path) ? ModelDoc2.Load(path) : null);
             if (doc == null)
             {
                 errors = 2; // file not found
@@ -191,7 +191,7 @@ namespace SolidWorks.Interop.sldworks
             Dimension dimension = new Dimension
             {
                 Name = "D" + ++ActiveSketch.DimensionCount + "@" + ActiveSketch.Feature.Name,
-                Entities = Selection.Select(s => s.Item).ToList()
+                Entities = Selected<object>().ToList()
             };
             Dimensions.Add(dimension);
             return new DisplayDimension { Dimension = dimension };
@@ -297,7 +297,7 @@ namespace SolidWorks.Interop.sldworks
 
         public object AddMate5(int mateType, int align, bool flip, double distance, double distanceMax, double distanceMin, double ratioNumerator, double ratioDenominator, double angle, double angleMax, double angleMin, bool positioningOnly, bool lockRotation, int widthOption, out int errorStatus)
         {
-            Mate2 mate = new Mate2 { Type = mateType, Alignment = align, Entities = Selection.Select(s => s.Item).ToList() };
+            Mate2 mate = new Mate2 { Type = mateType, Alignment = align, Entities = Selected<object>().ToList() };
             errorStatus = mate.Entities.Count < 2 ? 1 : 0;
             if (errorStatus != 0)
                 return null;

@@ -172,7 +172,7 @@ namespace SolidWorks.Interop.sldworks
         private Feature Record(string name, params object[] values)
         {
             Feature feature = doc.AddFeature(name, true);
-            feature.Inputs = doc.Selection.Select(s => s.Item).Concat(values).ToList();
+            feature.Inputs = doc.Selected<object>().Concat(values).ToList();
             return feature;
         }
 
