@@ -57,10 +57,11 @@ namespace SolidWorks.Interop.cosworks
 
         public int CreateMesh(int units, double elementSize, double tolerance)
         {
-            if (Faces == null)
+            object[] faces = Faces;
+            if (faces == null)
                 return 1;
             int number = 0;
-            Nodes = Faces.Cast<Face2>().ToDictionary(f => f, f =>
+            Nodes = faces.Cast<Face2>().ToDictionary(f => f, f =>
             {
                 double[] box = (double[])f.GetBox();
                 return f.Edges.SelectMany(e => new[] { e.Points[0], e.Points[e.Points.Count - 1] })
