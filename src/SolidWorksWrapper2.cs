@@ -65,12 +65,12 @@ public static partial class SolidWorksWrapper
         ModelDoc2 swModel = (ModelDoc2)swApp.ActiveDoc;
         Face2 swFace = (Face2)findSketchElementByAttribute(face);
 
+        double[] values = Array.ConvertAll(new[] { name, param1, param2, param3 }, v => double.Parse(v, CultureInfo.InvariantCulture));
         SwAttribute swAttribute = (SwAttribute)attrDef.CreateInstance5(swModel, swFace, "at1_" + name, 0, (int)swInConfigurationOpts_e.swAllConfiguration);
-        string[] values = { name, param1, param2, param3 };
         for (int i = 0; i < values.Length; i++)
         {
             Parameter swParameter = (Parameter)swAttribute.GetParameter(spezialAttributeParameters[i]);
-            swParameter.SetDoubleValue2(double.Parse(values[i], CultureInfo.InvariantCulture), (int)swInConfigurationOpts_e.swAllConfiguration, "");
+            swParameter.SetDoubleValue2(values[i], (int)swInConfigurationOpts_e.swAllConfiguration, "");
         }
     }
 

@@ -19,6 +19,10 @@ public class AttributeTests
         Assert.Equal("OK", Cmd("connectSpezialAttribute", top, "1", "0.5", "0", "0"));
         Assert.Equal(top, Cmd("getSpezialAttributeOnFace", "1"));
         Assert.Equal("ERROR: Fläche nicht gefunden", Cmd("getSpezialAttributeOnFace", "2"));
+
+        // A value that does not parse leaves no attribute on the face.
+        Assert.StartsWith("ERROR: ", Cmd("connectSpezialAttribute", top, "3", "", "8", "9"));
+        Assert.Equal("ERROR: Fläche nicht gefunden", Cmd("getSpezialAttributeOnFace", "3"));
     }
 
     [Fact]
