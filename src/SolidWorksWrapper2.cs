@@ -58,7 +58,8 @@ public static partial class SolidWorksWrapper
 
     /// <summary>
     /// Puts an instance of the "at1" attribute on the referenced face. The name and the three
-    /// values are parsed invariantly, as the definition holds doubles.
+    /// values are parsed invariantly, as the definition holds doubles, and before the instance is
+    /// created, so that a value that does not parse leaves the face as it was.
     /// </summary>
     public static void connectSpezialAttribute(string face, string name, string param1, string param2, string param3)
     {
