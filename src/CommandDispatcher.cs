@@ -438,7 +438,7 @@ public static class CommandDispatcher
             return "OK";
         }
         else
-            return "OK";
+            return "ERROR: Unbekannter Befehl";
 
     }
 }

@@ -31,8 +31,16 @@ class Program
     {
         var response = context.Response;
 
-        // CORS
-        response.Headers.Add("Access-Control-Allow-Origin", "*");
+        // CORS: only pages served from this machine may send commands and read the answers.
+        string origin = context.Request.Headers["Origin"];
+        if (origin != null && !(Uri.TryCreate(origin, UriKind.Absolute, out Uri originUri) && originUri.IsLoopback))
+        {
+            response.StatusCode = 403;
+            response.Close();
+            return;
+        }
+        if (origin != null)
+            response.Headers.Add("Access-Control-Allow-Origin", origin);
         response.Headers.Add("Access-Control-Allow-Methods", "GET, POST, OPTIONS");
         response.Headers.Add("Access-Control-Allow-Headers", "*");
 

@@ -988,13 +988,14 @@ public static partial class SolidWorksWrapper
         }
        
         // The diameter in metres is turned into a whole millimetre number for the thread size. For
-        // example, 0.008 gives 8, so the size is "M8". Convert.ToInt16 throws above 32767.
-        d = Convert.ToInt16(Math.Round(d * 1000));
+        // example, 0.008 gives 8, so the size is "M8". Convert.ToInt16 throws above 32767. The
+        // thread itself takes the diameter in metres.
+        int intdiameter = Convert.ToInt16(Math.Round(d * 1000));
 
         FeatureManager fm = swModel.FeatureManager;
         // The thread is created on whatever edge is selected at this point. If no edge matched,
         // the call runs against the prior selection.
-        Feature feature = (Feature)fm.InsertCosmeticThread3((int)swCosmeticThreadStandard_e.swCosmeticThreadMetric, "Maschinengewinde", "M"+ d.ToString(), d, (short)swEndConditions_e.swEndCondBlind, length, "M"+ d.ToString());
+        Feature feature = (Feature)fm.InsertCosmeticThread3((int)swCosmeticThreadStandard_e.swCosmeticThreadMetric, "Maschinengewinde", "M"+ intdiameter.ToString(), d, (short)swEndConditions_e.swEndCondBlind, length, "M"+ intdiameter.ToString());
 
         return addAttributeToFeatureElement(feature);
     }
@@ -1019,6 +1020,7 @@ public static partial class SolidWorksWrapper
         object[] vSketchPts = (object[])swSketch.GetSketchPoints2();
         MathTransform swTransform = (MathTransform)swSketch.ModelToSketchTransform.Inverse();
         MathUtility swMathUtil = (MathUtility)swApp.GetMathUtility();
+        SelectData swSelData = (SelectData)swModel.SelectionManager.CreateSelectData();
         bool first = true;
         Face2 firstFace = null;
 
@@ -1073,7 +1075,12 @@ public static partial class SolidWorksWrapper
                 if (firstFace == null)
                     continue;
 
-                ((Entity)firstFace).Select(false);
+                // As in part_createHole, each hole is placed at its own sketch point.
+                swSelData.X = x;
+                swSelData.Y = y;
+                swSelData.Z = z;
+
+                ((Entity)firstFace).Select4(false, swSelData);
 
                 fm.HoleWizard5(type,
                             fastenertype,
@@ -1987,14 +1994,15 @@ public static partial class SolidWorksWrapper
         ModelDoc2 swModel = (ModelDoc2)swApp.ActiveDoc;
         SketchManager swSketchManager = swModel.SketchManager;
 
-        int direction = 1;
-        if (end_x < start_x)
-            direction = -1;
+        // The arc centres lie half the width inside the ends, along the slot.
+        double length = Math.Sqrt((end_x - start_x) * (end_x - start_x) + (end_y - start_y) * (end_y - start_y));
+        double dx = (end_x - start_x) / length * breite / 2;
+        double dy = (end_y - start_y) / length * breite / 2;
         swSketchManager.CreateSketchSlot((int)swSketchSlotCreationType_e.swSketchSlotCreationType_line,
                                         (int)swSketchSlotLengthType_e.swSketchSlotLengthType_CenterCenter,
                                         breite,
-                                        start_x + direction*breite/2, start_y, 0,
-                                        end_x - direction * breite / 2, end_y, 0, 0, 0/2, 0, 1, true);
+                                        start_x + dx, start_y + dy, 0,
+                                        end_x - dx, end_y - dy, 0, 0, 0/2, 0, 1, true);
         
     }
 
@@ -2012,14 +2020,15 @@ public static partial class SolidWorksWrapper
         int ErrorReferencedSketch = 0;
         FeatReferencedSketch = swSketch.GetReferenceEntity(ref ErrorReferencedSketch);
 
-        string ReferenceEntityName = ((Feature)(FeatReferencedSketch)).Name;
+        // A sketch on a model face refers to the face, which has no name.
+        string ReferenceEntityName = (FeatReferencedSketch as Feature)?.Name;
 
         double x_help = 0;
         double y_help = 0;
         double rot = 0;
 
         // The plane names are compared exactly and are case-sensitive. Only "Ebene rechts" puts
-        // the first vertex on y; every other plane puts it on x.
+        // the first vertex on y; every other plane and a face put it on x.
         if (ReferenceEntityName == "Ebene vorne")
         {
             x_help = sw / 2;

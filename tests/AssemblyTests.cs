@@ -49,7 +49,7 @@ public class AssemblyTests
     [Fact]
     public void Assemblies_take_parts_standard_parts_subassemblies_and_colours()
     {
-        string dir = NewDirectory();
+        string dir = Directory.CreateDirectory(Path.Combine(NewDirectory(), "v1.2")).FullName;
         string plate = SavePlate(dir);
         NewPart();
         Cmd("part_addNewConfiguration", "M8");

@@ -87,7 +87,7 @@ public class PartTests
         Pin();
         Feature thread = Get<Feature>(Cmd("part_createThread", "0.008", "0.01", "z", "0.03"));
         Assert.Equal(0.03, ((double[])((Curve)((Edge)thread.Inputs[0]).GetCurve()).CircleParams)[2]);
-        Assert.Equal(new object[] { "M8", 8.0, 0.01 }, thread.Inputs.Skip(1));
+        Assert.Equal(new object[] { "M8", 0.008, 0.01 }, thread.Inputs.Skip(1));
 
         Cmd("sketch_create", Cmd("part_searchFaceOnPoint", "0.02", "0.01", "0.03"));
         Cmd("sketch_drawPoint", "0.02", "0.01");
@@ -98,6 +98,15 @@ public class PartTests
         double[] cylinder = (double[])((Face2)Get<Feature>(holes[1]).Faces[0]).GetSurface().CylinderParams;
         Assert.Equal(new[] { 0.08, 0.01, 0.02, 0, 0, -1, 0.0033 }, cylinder.Select(v => System.Math.Round(v, 12)));
         Assert.Equal(0.01, Box(Cmd("part_getFacesOfFeature", holes[0]))[2], 12);
+
+        // Tapped holes, too, sit at their own sketch points.
+        Cmd("sketch_create", Cmd("part_searchFaceOnPoint", "0.02", "0.01", "0.03"));
+        Cmd("sketch_drawPoint", "0.02", "0.04");
+        Cmd("sketch_drawPoint", "0.08", "0.04");
+        Cmd("sketch_close");
+        Assert.Equal("OK", SolidWorksWrapper.part_createThreadHole(5, 0.01));
+        double[] tapped = (double[])((Feature)Doc.FeatureByPositionReverse(0)).Faces[0].GetSurface().CylinderParams;
+        Assert.Equal(new[] { 0.08, 0.04 }, tapped.Take(2).Select(v => System.Math.Round(v, 12)));
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -35,6 +36,17 @@ public class ServerTests
         Assert.Equal(HttpStatusCode.NoContent, (await client.SendAsync(new HttpRequestMessage(HttpMethod.Options, url + "befehl"))).StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync(url + "befehl")).StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await client.PostAsync(url + "anders", new StringContent("{}"))).StatusCode);
+
+        // Only pages from this machine may send commands and read the answers.
+        async Task<HttpResponseMessage> From(string origin)
+        {
+            HttpRequestMessage message = new HttpRequestMessage(HttpMethod.Post, url + "befehl") { Content = new StringContent("{\"method\":\"base_createNew\",\"param1\":\"1\"}") };
+            message.Headers.Add("Origin", origin);
+            return await client.SendAsync(message);
+        }
+        Assert.Equal(HttpStatusCode.Forbidden, (await From("http://example.com")).StatusCode);
+        Assert.Equal("http://localhost:3000", (await From("http://localhost:3000")).Headers.GetValues("Access-Control-Allow-Origin").Single());
+        Assert.Equal("Teil2", Doc.GetTitle());
     }
 
     [Fact]

@@ -43,6 +43,7 @@ public class SketchTests
 
         Assert.Equal("OK", Cmd("sketch_create", top));
         Assert.Same(Get<Face2>(top), Doc.ActiveSketch.GetReferenceEntity(ref Unused));
+        Assert.Equal("OK", Cmd("sketch_drawSechseck", "0.05", "0.025", "0.013"));
         Assert.Equal(new[] { 0, 0, 0.02 }, Doc.ActiveSketch.Origin);
 
         Assert.Equal("OK", Cmd("sketch_close"));
@@ -93,6 +94,11 @@ public class SketchTests
         Assert.Equal(0.045, ((SketchPoint)((SketchArc)slot[1]).GetCenterPoint2()).X, 12);
         Assert.Equal(0.005, ((SketchPoint)((SketchArc)slot[3]).GetCenterPoint2()).X, 12);
         Assert.Equal(0.005, ((SketchPoint)((SketchLine)slot[0]).GetStartPoint2()).Y, 12);
+
+        // A vertical slot from (0.02, 0.005) to (0.02, 0.045) has its arcs about (0.02, 0.01) and (0.02, 0.04).
+        Cmd("sketch_drawSlot", "0.01", "0.02", "0.02", "0.005", "0.045");
+        SketchPoint upper = (SketchPoint)((SketchArc)Doc.ActiveSketch.Segments[17]).GetCenterPoint2();
+        Assert.Equal((0.02, 0.04), (System.Math.Round(upper.X, 12), System.Math.Round(upper.Y, 12)));
     }
 
     [Fact]
