@@ -11,52 +11,6 @@ public static partial class SolidWorksWrapper
     private static readonly string[] spezialAttributeParameters = { "at1_name", "at1_param1", "at1_param2", "at1_param3" };
 
     /// <summary>
-    /// Both lines are trimmed or extended to the point where they meet. The named end ("start" or
-    /// "end") of each line stays; the other end moves to the meeting point.
-    /// </summary>
-    public static string sketch_trimLines(string line1, string line2, string end1, string end2)
-    {
-        SketchLine swLine1 = (SketchLine)findSketchElementByAttribute(line1);
-        SketchLine swLine2 = (SketchLine)findSketchElementByAttribute(line2);
-        SketchPoint start1 = (SketchPoint)swLine1.GetStartPoint2();
-        SketchPoint endPoint1 = (SketchPoint)swLine1.GetEndPoint2();
-        SketchPoint start2 = (SketchPoint)swLine2.GetStartPoint2();
-        SketchPoint endPoint2 = (SketchPoint)swLine2.GetEndPoint2();
-
-        double dx1 = endPoint1.X - start1.X, dy1 = endPoint1.Y - start1.Y;
-        double dx2 = endPoint2.X - start2.X, dy2 = endPoint2.Y - start2.Y;
-        double det = dx1 * dy2 - dy1 * dx2;
-        if (Math.Abs(det) < 1e-15)
-            return "ERROR: Linien schneiden sich nicht";
-
-        double t = ((start2.X - start1.X) * dy2 - (start2.Y - start1.Y) * dx2) / det;
-        double x = start1.X + t * dx1;
-        double y = start1.Y + t * dy1;
-
-        (end1 == "start" ? endPoint1 : start1).SetCoords(x, y, 0);
-        (end2 == "start" ? endPoint2 : start2).SetCoords(x, y, 0);
-        return "OK";
-    }
-
-    /// <summary>
-    /// The first component whose name contains name and, when parent is given, whose parent's name
-    /// contains parent: the same matching as in assembly_getSpezialAttributeOnPart.
-    /// </summary>
-    public static string assembly_getPartInAssembly(string name, string parent)
-    {
-        ModelDoc2 swModel = (ModelDoc2)swApp.ActiveDoc;
-        IAssemblyDoc swAssembly = (IAssemblyDoc)swModel;
-        Object[] comps = (object[])swAssembly.GetComponents(false);
-
-        foreach (Component2 swComp in comps)
-        {
-            if (swComp.Name2.Contains(name) && (parent == "" || (swComp.GetParent() != null && swComp.GetParent().Name2.Contains(parent))))
-                return addAttributeToComponentElement(swComp);
-        }
-        return "ERROR: Bauteil nicht gefunden";
-    }
-
-    /// <summary>
     /// Puts an instance of the "at1" attribute on the referenced face. The name and the three
     /// values are parsed invariantly, as the definition holds doubles, and before the instance is
     /// created, so that a value that does not parse leaves the face as it was.
