@@ -373,7 +373,7 @@ public static partial class SolidWorksWrapper
             if (elem.Contains("**"))
             {
                 string[] param = elem.Split(new[]{"**" }, StringSplitOptions.None);
-                string attrname = param[2];
+                string compname = param[2];
                 string parentname = param[1];
                 string value = param[3];
 
@@ -381,7 +381,7 @@ public static partial class SolidWorksWrapper
                 {
                     // When several components match, the last one in GetComponents order
                     // overwrites the entry.
-                    if (swComp.Name2.Contains(attrname) && swComp.GetParent() != null && swComp.GetParent().Name2.Contains(parentname))
+                    if (swComp.Name2.Contains(compname) && swComp.GetParent() != null && swComp.GetParent().Name2.Contains(parentname))
                         compListArray[j] = addAttributeToComponentElement(swComp) + value;
                 }
 
@@ -419,8 +419,8 @@ public static partial class SolidWorksWrapper
 
     public static void assembly_selectFace(string part, string face)
     {
-        Object sketchSegment = findSketchElementByAttribute(face);
-        ((Entity)sketchSegment).Select(true);
+        Object swFace = findSketchElementByAttribute(face);
+        ((Entity)swFace).Select(true);
     }
 
     public static void addSpezialAttribute(string name)
@@ -548,9 +548,9 @@ public static partial class SolidWorksWrapper
 
         ModelDoc2 swModel = (ModelDoc2)swApp.ActiveDoc;
 
-        int errorCoded = 0;
+        int errorCode = 0;
 
-        object newObject = swModel.Extension.GetObjectByPersistReference3(bytes, out errorCoded);
+        object newObject = swModel.Extension.GetObjectByPersistReference3(bytes, out errorCode);
 
         return newObject;
     }
@@ -1475,8 +1475,8 @@ public static partial class SolidWorksWrapper
         object o = swApp.GetAddInObject("SldWorks.Simulation");
         if (o == null)
         {
-            string strProgID = swApp.GetExecutablePath();
-            string myFullPath = strProgID + "\\Simulation\\cosworks.dll";
+            string executablePath = swApp.GetExecutablePath();
+            string myFullPath = executablePath + "\\Simulation\\cosworks.dll";
 
             int loadResult = swApp.LoadAddIn(myFullPath);
             if (loadResult == 0 || loadResult == 1)
@@ -1490,7 +1490,7 @@ public static partial class SolidWorksWrapper
     {
         sim_loadSimulationAddIn();
         dynamic o = null;
-        dynamic newO = null;
+        dynamic cosmosWorks = null;
 
         // The add-in ProgID suffix is derived from the first two characters of the revision
         // string. For example, a revision starting "30" gives 30 - 15 = 15, so the ProgID is
@@ -1498,24 +1498,24 @@ public static partial class SolidWorksWrapper
         // there, throws.
         int rev = Convert.ToInt32(swApp.RevisionNumber().Substring(0, 2));
         int v = rev - 15;
-        var e = String.Format("SldWorks.Simulation.{0}", v);
+        var progID = String.Format("SldWorks.Simulation.{0}", v);
         
 
-        o = swApp.GetAddInObject(e);
+        o = swApp.GetAddInObject(progID);
 
         if (o != null)
         {
-            newO = o.CosmosWorks;
+            cosmosWorks = o.CosmosWorks;
         }
 
-        // If the add-in object was not found, newO stays null and this dynamic member access
+        // If the add-in object was not found, cosmosWorks stays null and this dynamic member access
         // throws at runtime.
-        CWModelDoc swModimulation = newO.ActiveDoc;
+        CWModelDoc swSimulationDoc = cosmosWorks.ActiveDoc;
 
         // Study index 0 is made active and then read back, so only the first study of the document
         // is meshed and run.
-        swModimulation.StudyManager.ActiveStudy = 0;
-        CWStudy swStudy = swModimulation.StudyManager.GetStudy(0);
+        swSimulationDoc.StudyManager.ActiveStudy = 0;
+        CWStudy swStudy = swSimulationDoc.StudyManager.GetStudy(0);
         CWMesh swMesh = swStudy.Mesh;
 
         swMesh.Quality = (int)swsMeshQuality_e.swsMeshQualityHigh;
