@@ -246,7 +246,7 @@ public static partial class SolidWorksWrapper
         int warnings = 0;
             // The part is opened silently first so that AddComponent5 can find it loaded, then
             // closed again by title once it has been inserted.
-            ModelDoc2 swSubModel = (ModelDoc2)swApp.OpenDoc6(finalpath, swDocType, (int)(swOpenDocOptions_e.swOpenDocOptions_Silent), "", ref errors, ref warnings);
+            ModelDoc2 swSubModel = (ModelDoc2)swApp.OpenDoc6(finalpath, swDocType, (int)swOpenDocOptions_e.swOpenDocOptions_Silent, "", ref errors, ref warnings);
         IAssemblyDoc swAssembly = (IAssemblyDoc)swModel;
         Component2 swComp;
         swComp = (Component2)swAssembly.AddComponent5(finalpath, (int)swAddComponentConfigOptions_e.swAddComponentConfigOptions_CurrentSelectedConfig, "", false, "", 0, 0, 0);
@@ -601,7 +601,7 @@ public static partial class SolidWorksWrapper
             finalpath += ".sldprt";
         else if (type == 2)
             finalpath += ".sldasm";
-        int swDocType = 1;
+        int swDocType = (int)swDocumentTypes_e.swDocPART;
         if (type == 1)
             swDocType = (int)swDocumentTypes_e.swDocPART;
         else if (type == 2)
@@ -609,9 +609,9 @@ public static partial class SolidWorksWrapper
 
         int errors = 0;
         int warnings = 0;
-           ModelDoc2 swModel = (ModelDoc2)swApp.OpenDoc6(finalpath, swDocType, (int)(swOpenDocOptions_e.swOpenDocOptions_Silent), "", ref errors, ref warnings);
+           ModelDoc2 swModel = (ModelDoc2)swApp.OpenDoc6(finalpath, swDocType, (int)swOpenDocOptions_e.swOpenDocOptions_Silent, "", ref errors, ref warnings);
         int windowId = 0;
-        ModelDoc2 swModel2 = (ModelDoc2)swApp.ActivateDoc2(finalpath, true, ref windowId);
+        swApp.ActivateDoc2(finalpath, true, ref windowId);
 
         return swModel.GetTitle();
     }
@@ -1404,8 +1404,7 @@ public static partial class SolidWorksWrapper
     public static void part_changeDimension(string dimName, double value)
     {
         ModelDoc2 swModel = (ModelDoc2)swApp.ActiveDoc;
-        object swDimObj = swModel.Parameter(dimName);
-        Dimension swDim = (Dimension)swDimObj;
+        Dimension swDim = (Dimension)swModel.Parameter(dimName);
         // The value is set in system units and only in the active configuration.
         swDim.SetSystemValue3(value, (int)swSetValueInConfiguration_e.swSetValue_InThisConfiguration, null);
     }
@@ -1529,7 +1528,7 @@ public static partial class SolidWorksWrapper
         swStudy.CreateMesh((int)swsLinearUnit_e.swsLinearUnitMillimeters, elemSize, tolerance);
 
 
-        int errors = swStudy.RunAnalysis();
+        swStudy.RunAnalysis();
 
         CWResults swResult = swStudy.Results;
 
@@ -1737,7 +1736,7 @@ public static partial class SolidWorksWrapper
         // The selection is cleared so that only the centre point receives the fixed relation.
         swModel.ClearSelection2(true);
 
-        Boolean boolstatus = centerPoint.Select4(false, null);
+        centerPoint.Select4(false, null);
         
         swModel.SketchAddConstraints("sgFIXED");
         swModel.ClearSelection2(true);
@@ -2048,7 +2047,7 @@ public static partial class SolidWorksWrapper
                                         (int)swSketchSlotLengthType_e.swSketchSlotLengthType_CenterCenter,
                                         breite,
                                         start_x + dx, start_y + dy, 0,
-                                        end_x - dx, end_y - dy, 0, 0, 0/2, 0, 1, true);
+                                        end_x - dx, end_y - dy, 0, 0, 0, 0, 1, true);
         
     }
 
@@ -2059,8 +2058,7 @@ public static partial class SolidWorksWrapper
         ModelDoc2 swModel = (ModelDoc2)swApp.ActiveDoc;
         SketchManager swSketchManager = swModel.SketchManager;
 
-        Sketch ActSketch = ((SketchManager)(((ModelDoc2)(swApp.ActiveDoc)).SketchManager)).ActiveSketch;
-        Sketch swSketch = ActSketch;
+        Sketch swSketch = swSketchManager.ActiveSketch;
 
         object FeatReferencedSketch;
         int ErrorReferencedSketch = 0;
@@ -2098,14 +2096,13 @@ public static partial class SolidWorksWrapper
         {
             SketchSegment seg = (SketchSegment)skElem;
             int t = seg.GetType();
-            // Segments whose type is 1 get the dimension set to sw, and their centre is moved to
-            // (x, y).
-            if (t == 1)
+            // The polygon's arc gets the dimension set to sw, and its centre is moved to (x, y).
+            if (t == (int)swSketchSegments_e.swSketchARC)
             {
                 seg.Select(false);
                 DisplayDimension swDispDim = (DisplayDimension)swModel.AddDimension2(0.05, 0.03, 0);
                 Dimension swDim = (Dimension)swDispDim.GetDimension();
-                swDim.SystemValue = System.Convert.ToDouble(sw);
+                swDim.SystemValue = sw;
 
                 SketchArc skC = (SketchArc)seg;
                 SketchPoint skCP = (SketchPoint)skC.GetCenterPoint2();
