@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using SolidWorks.Interop.sldworks;
 using SolidWorks.Interop.cosworks;
 using SolidWorks.Interop.swconst;
-using SolidWorks.Interop.swcommands;
-using System.Runtime.InteropServices;
-using System.Collections.Concurrent;
-using Microsoft.Win32;
 using System.Linq;
 
 public static partial class SolidWorksWrapper
